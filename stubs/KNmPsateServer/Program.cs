@@ -1,0 +1,32 @@
+// Stand-in for the application server, which can't be had here. It hosts the service contract
+// that KNmPsate calls and computes every reply from the call's arguments and its own memory.
+using System;
+using System.ServiceModel;
+
+namespace KNmPsateServer
+{
+    public static class Program
+    {
+        /// <summary>
+        /// mono KNmPsateServer.exe HOST:PORT NAME, the two values a client gives Set_Appserver.
+        /// Runs until stopped.
+        /// </summary>
+        public static void Main(string[] args)
+        {
+            ServiceHost host = Open(args[0], args[1]);
+            Console.WriteLine("Listening at " + host.Description.Endpoints[0].Address.Uri);
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+        }
+
+        /// <summary>
+        /// Opens the service at net.tcp://valueA/valueB, with the binding that ServiceWrapper uses.
+        /// </summary>
+        public static ServiceHost Open(string valueA, string valueB)
+        {
+            ServiceHost host = new ServiceHost(typeof(KNmPsateService));
+            host.AddServiceEndpoint(typeof(KNmPsateBD.ServiceReference.IKNmPsateWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + "/" + valueB);
+            host.Open();
+            return host;
+        }
+    }
+}
