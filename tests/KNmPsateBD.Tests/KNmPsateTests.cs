@@ -63,7 +63,7 @@ namespace KNmPsateBD.Tests
         // Jobs
 
         [Fact]
-        public void SetAppserverOpensSessionChannelToHostAndName()
+        public void ServiceWrapperOpensSessionChannelToHostAndName()
         {
             IKNmPsateWCF channel = new KactusDiscovery.ServiceWrapper<IKNmPsateWCF>(address, Name).Channel;
             object[] loginOut;
