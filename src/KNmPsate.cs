@@ -25,7 +25,7 @@ namespace KNmPsateBD
         const string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         /// <summary>
-        /// Replaced by Set_Appserver on every reconnect. The old channel is not closed here.
+        /// Replaced by Set_Appserver on every reconnect, which aborts the old channel first.
         /// </summary>
         KNmPsateBD.ServiceReference.IKNmPsateWCF com;
 
@@ -40,8 +40,9 @@ namespace KNmPsateBD
         private string g_valueB;
 
         /// <summary>
-        /// Retries once after reconnecting, on both broken connections and timeouts. An exception
-        /// thrown by the retry is outside the try, so it reaches the caller unconverted.
+        /// Retries once after reconnecting on a broken connection. A timeout is reported as an
+        /// expired session instead, because the service may already have applied the delta. An
+        /// exception thrown by the retry is outside the try, so it reaches the caller unconverted.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData) //Executes a dataset update transaction 
         {
@@ -63,11 +64,9 @@ namespace KNmPsateBD
                 lvarResult = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return lvarResult == null ? (object)System.DBNull.Value : (object)lvarResult;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException time_out)
             {
-                InicializaServer();
-                lvarResult = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return lvarResult == null ? (object)System.DBNull.Value : (object)lvarResult;
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + Message);
             }
             catch (Exception error)
             {
@@ -501,9 +500,10 @@ namespace KNmPsateBD
         }
 
         /// <summary>
-        /// Retries once after reconnecting. The input is cast again in each handler because the
-        /// variables declared in the try block are out of scope there. An exception from the retry
-        /// reaches the caller unconverted.
+        /// Retries once after reconnecting on a broken connection. A timeout is reported as an
+        /// expired session instead, because the service may already have run the statement. The
+        /// input is cast again in the handler because the variables declared in the try block are
+        /// out of scope there. An exception from the retry reaches the caller unconverted.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -531,15 +531,9 @@ namespace KNmPsateBD
                 pDataOUT = (object)lvar_pDataOUT;
                 return Result;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException time_out)
             {
-                InicializaServer();
-                object[] lvar_pDataIN = (object[])pDataIN;
-                object[] lvar_pDataOUT;
-                int Result = com.EjecutarSQL(lvar_pDataIN, out lvar_pDataOUT, out pStError);
-                pDataOUT = (object)lvar_pDataOUT;
-                return Result;
-
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + Message);
             }
             catch (Exception error)
             {
@@ -586,7 +580,8 @@ namespace KNmPsateBD
 	    }
 
         /// <summary>
-        /// Retries once after reconnecting, in the same way as EjecutarSQL.
+        /// Retries once after reconnecting, on both broken connections and timeouts. The input is
+        /// cast again in each handler, as in EjecutarSQL.
         /// </summary>
         public int Progreso(object pDataIn, out object pDataOut, out string pStError)
         {
@@ -660,6 +655,7 @@ namespace KNmPsateBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<KNmPsateBD.ServiceReference.IKNmPsateWCF>(valueA, valueB).Channel;
         }
         

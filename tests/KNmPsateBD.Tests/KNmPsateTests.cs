@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KNmPsateBD.ServiceReference;
 using Xunit;
 
@@ -20,6 +22,7 @@ namespace KNmPsateBD.Tests
         const string Name = "KNmPsate";
         readonly string address;
         readonly StringWriter log = new StringWriter();
+        readonly TextWriter serverOut;
         readonly TextWriter console = Console.Out;
         ServiceHost host;
         readonly KNmPsate client = new KNmPsate();
@@ -32,7 +35,8 @@ namespace KNmPsateBD.Tests
             listener.Start();
             address = "localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Console.SetOut(TextWriter.Synchronized(log));
+            serverOut = TextWriter.Synchronized(log);
+            Console.SetOut(serverOut);
             host = KNmPsateServer.Program.Open(address, Name);
         }
 
@@ -58,6 +62,24 @@ namespace KNmPsateBD.Tests
         {
             host.Abort();
             host = KNmPsateServer.Program.Open(address, Name);
+        }
+
+        /// <summary>
+        /// Makes the call time out on the client while the server still completes it: the
+        /// server's line for the call waits on the console, which is held for a second, and the
+        /// client's channel gives up after a fifth of that.
+        /// </summary>
+        COMException TimedOut(Action call)
+        {
+            IContextChannel channel = (IContextChannel)typeof(KNmPsate).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            channel.OperationTimeout = TimeSpan.FromMilliseconds(200);
+            ManualResetEvent held = new ManualResetEvent(false);
+            Thread holder = new Thread(() => { lock (serverOut) { held.Set(); Thread.Sleep(1000); } });
+            holder.Start();
+            held.WaitOne();
+            COMException timedOut = Assert.Throws<COMException>(call);
+            holder.Join();
+            return timedOut;
         }
 
         // Jobs
@@ -115,6 +137,10 @@ namespace KNmPsateBD.Tests
             client.AS_Execute("Escritura", "Ana", ref removed, ref ownerData);
             Assert.Equal(1, removed);
             Assert.Equal("2;Luis", client.AS_GetRecords("Escritura", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+
+            // A delta that times out may have been applied already, so it is not sent again.
+            COMException timedOut = TimedOut(() => client.AS_ApplyUpdates("Escritura", "3;Eva", 0, out errorCount, ref ownerData));
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", timedOut.Message);
         }
 
         [Fact]
@@ -174,6 +200,10 @@ namespace KNmPsateBD.Tests
             Assert.Equal("select 1", ((object[])dataOut)[1]);
             Assert.Equal(0, client.EjecutarSQL(new object[] { "" }, out dataOut, out error));
             Assert.Equal("SQL vacio", error);
+
+            // A statement that times out may have run already, so it is not run again.
+            COMException timedOut = TimedOut(() => client.EjecutarSQL(new object[] { "insert 1" }, out dataOut, out error));
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", timedOut.Message);
         }
 
         [Fact]
@@ -246,8 +276,9 @@ namespace KNmPsateBD.Tests
         {
             Login("ana");
             RestartServer();
-            Assert.Equal(1, client.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
-            Assert.Contains("EjecutarSQL user=ana select 1", log.ToString());
+            Assert.Equal(0, client.Progreso(new object[] { "nomina" }, out dataOut, out error));
+            Assert.Equal("Proceso no iniciado", error);
+            Assert.Contains("Progreso user=ana nomina", log.ToString());
         }
 
         [Fact]
@@ -256,7 +287,7 @@ namespace KNmPsateBD.Tests
             client.Set_Appserver(address, Name);
             Assert.Equal(1, client.ProgramLogin(new object[] { "" }, out dataOut, out error));
             RestartServer();
-            COMException refused = Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+            COMException refused = Assert.Throws<COMException>(() => client.Progreso(new object[] { "nomina" }, out dataOut, out error));
             Assert.Equal("Usuario requerido", refused.Message);
         }
 
