@@ -20,6 +20,7 @@ namespace KNmPsateBD.Tests
     public class KNmPsateTests : IDisposable
     {
         const string Name = "KNmPsate";
+        const string Expired = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         readonly string address;
         readonly StringWriter log = new StringWriter();
         readonly TextWriter serverOut;
@@ -140,7 +141,7 @@ namespace KNmPsateBD.Tests
 
             // A delta that times out may have been applied already, so it is not sent again.
             COMException timedOut = TimedOut(() => client.AS_ApplyUpdates("Escritura", "3;Eva", 0, out errorCount, ref ownerData));
-            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", timedOut.Message);
+            Assert.EndsWith(Expired, timedOut.Message);
         }
 
         [Fact]
@@ -203,7 +204,7 @@ namespace KNmPsateBD.Tests
 
             // A statement that times out may have run already, so it is not run again.
             COMException timedOut = TimedOut(() => client.EjecutarSQL(new object[] { "insert 1" }, out dataOut, out error));
-            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", timedOut.Message);
+            Assert.EndsWith(Expired, timedOut.Message);
         }
 
         [Fact]
@@ -297,7 +298,7 @@ namespace KNmPsateBD.Tests
             Login("ana");
             RestartServer();
             COMException expired = Assert.Throws<COMException>(() => client.Generic(new object[] { "x" }, out dataOut));
-            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", expired.Message);
+            Assert.EndsWith(Expired, expired.Message);
             Login("ana");
             RestartServer();
             Assert.Equal(0, client.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
