@@ -30,14 +30,14 @@ namespace KNmPsateBD
         KNmPsateBD.ServiceReference.IKNmPsateWCF com;
 
         /// <summary>
-        /// g_data_in, g_valueA and g_valueB hold the last login data and server settings so that
-        /// InicializaServer can rebuild the session after a dropped connection.
+        /// g_data_in, g_address and g_serviceName hold the last login data and server settings so
+        /// that InicializaServer can rebuild the session after a dropped connection.
         /// </summary>
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_address;
+        private string g_serviceName;
 
         /// <summary>
         /// Retries once after reconnecting on a broken connection. A timeout is reported as an
@@ -640,7 +640,7 @@ namespace KNmPsateBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_address, g_serviceName);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -651,12 +651,12 @@ namespace KNmPsateBD
         /// Both values are kept so that InicializaServer can rebuild the channel with the same
         /// settings.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string address, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_address = address;
+            g_serviceName = serviceName;
             if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<KNmPsateBD.ServiceReference.IKNmPsateWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmPsateBD.ServiceReference.IKNmPsateWCF>(address, serviceName).Channel;
         }
         
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -19,12 +19,12 @@ namespace KNmPsateServer
         }
 
         /// <summary>
-        /// Opens the service at net.tcp://valueA/valueB, with the binding that ServiceWrapper uses.
+        /// Opens the service at net.tcp://address/serviceName, with ServiceWrapper's binding.
         /// </summary>
-        public static ServiceHost Open(string valueA, string valueB)
+        public static ServiceHost Open(string address, string serviceName)
         {
             ServiceHost host = new ServiceHost(typeof(KNmPsateService));
-            host.AddServiceEndpoint(typeof(KNmPsateBD.ServiceReference.IKNmPsateWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + "/" + valueB);
+            host.AddServiceEndpoint(typeof(KNmPsateBD.ServiceReference.IKNmPsateWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://" + address + "/" + serviceName);
             host.Open();
             return host;
         }
