@@ -49,10 +49,10 @@ namespace KNmPsateBD
             object lvarResult;
             try
             {
-                lvarResult = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                lvarResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull so the COM caller receives a null variant rather
                 // than an empty object.
-                return lvarResult == null ? (object)System.DBNull.Value : (object)lvarResult;
+                return lvarResult == null ? System.DBNull.Value : lvarResult;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -61,8 +61,8 @@ namespace KNmPsateBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                lvarResult = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return lvarResult == null ? (object)System.DBNull.Value : (object)lvarResult;
+                lvarResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return lvarResult == null ? System.DBNull.Value : lvarResult;
             }
             catch (System.TimeoutException time_out)
             {
@@ -186,19 +186,19 @@ namespace KNmPsateBD
             if (CommandText == null) CommandText = "";
 
             if (Params is System.DBNull) Params = "";
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 lvar_Params = (object[])Params;
             }
             else
             {
                 lvar_Params = new object[1];
-                lvar_Params[0] = (object)Params;
+                lvar_Params[0] = Params;
             }
 
             try
             {
-                lvarResult = (object)com.AS_GetRecords(ProviderName, Count,out RecsOut, Options, CommandText, ref lvar_Params,ref OwnerData);
+                lvarResult = com.AS_GetRecords(ProviderName, Count,out RecsOut, Options, CommandText, ref lvar_Params,ref OwnerData);
                 Params = "";
                 return lvarResult;
 
@@ -210,14 +210,14 @@ namespace KNmPsateBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                lvarResult = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvar_Params, ref OwnerData);
+                lvarResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvar_Params, ref OwnerData);
                 Params = "";
                 return lvarResult;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                lvarResult = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvar_Params, ref OwnerData);
+                lvarResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvar_Params, ref OwnerData);
                 Params = "";
                 return lvarResult;
             }
@@ -294,7 +294,7 @@ namespace KNmPsateBD
                 object[] p_data_in_ = (object[])p_data_in;
                 object[] p_data_out_;
                 int lvarResult = com.ProgramLogin(p_data_in_, out p_data_out_, out p_txtError);
-                p_data_out = (object)p_data_out_;
+                p_data_out = p_data_out_;
                 return lvarResult;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -339,7 +339,7 @@ namespace KNmPsateBD
             {
                 object[] lvar_DataOUT;
                 int Result = com.Generic(lvar_DataIN, out lvar_DataOUT);
-                pDataOUT = (object)lvar_DataOUT;
+                pDataOUT = lvar_DataOUT;
                 return Result;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -424,7 +424,7 @@ namespace KNmPsateBD
                 object[] lvar_pArrPrograma = (object[])pArrPrograma;
                 object[] lvar_pDataOUT;
                 com.BuscarPathProgramaArreglo(lvar_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out lvar_pDataOUT);
-                pDataOUT=(object)lvar_pDataOUT;
+                pDataOUT = lvar_pDataOUT;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -450,8 +450,7 @@ namespace KNmPsateBD
             {
                 object[] lvar_pDataIN = (object[])pDataIN;
 
-                int Result = com.GenerarRMT(lvar_pDataIN);
-                return Result;
+                return com.GenerarRMT(lvar_pDataIN);
 
             }
             catch (System.ServiceModel.FaultException ex)
@@ -515,7 +514,7 @@ namespace KNmPsateBD
 
 
                 int Result = com.EjecutarSQL(lvar_pDataIN, out lvar_pDataOUT, out pStError);
-                pDataOUT = (object)lvar_pDataOUT;
+                pDataOUT = lvar_pDataOUT;
                 return Result;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -528,7 +527,7 @@ namespace KNmPsateBD
                 object[] lvar_pDataIN = (object[])pDataIN;
                 object[] lvar_pDataOUT;
                 int Result = com.EjecutarSQL(lvar_pDataIN, out lvar_pDataOUT, out pStError);
-                pDataOUT = (object)lvar_pDataOUT;
+                pDataOUT = lvar_pDataOUT;
                 return Result;
             }
             catch (System.TimeoutException time_out)
@@ -553,7 +552,7 @@ namespace KNmPsateBD
                 object[] lvar_pDataOUT;
 
                 int Result = com.Procesar(lvar_pDataIN, out lvar_pDataOUT, out pStError);
-                pDataOut = (object)lvar_pDataOUT;
+                pDataOut = lvar_pDataOUT;
                 return Result;
 
             }
@@ -591,7 +590,7 @@ namespace KNmPsateBD
                 object[] lvar_pDataOUT;
 
                 int Result = com.Progreso(lvar_pDataIN, out lvar_pDataOUT, out pStError);
-                pDataOut = (object)lvar_pDataOUT;
+                pDataOut = lvar_pDataOUT;
                 return Result;
 
             }
@@ -606,7 +605,7 @@ namespace KNmPsateBD
                 object[] lvar_pDataOUT;
 
                 int Result = com.Progreso(lvar_pDataIN, out lvar_pDataOUT, out pStError);
-                pDataOut = (object)lvar_pDataOUT;
+                pDataOut = lvar_pDataOUT;
                 return Result;
 
             }
@@ -617,7 +616,7 @@ namespace KNmPsateBD
                 object[] lvar_pDataOUT;
 
                 int Result = com.Progreso(lvar_pDataIN, out lvar_pDataOUT, out pStError);
-                pDataOut = (object)lvar_pDataOUT;
+                pDataOut = lvar_pDataOUT;
                 return Result;
 
             }
