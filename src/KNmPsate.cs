@@ -22,7 +22,7 @@ namespace KNmPsateBD
         /// expired. Some methods add two spaces before it and others add none, so callers parsing
         /// the text should not rely on the separator.
         /// </summary>
-        const string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        const string ExpiredSessionMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         /// <summary>
         /// Replaced by Set_Appserver on every reconnect, which aborts the old channel first.
@@ -66,7 +66,7 @@ namespace KNmPsateBD
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -110,7 +110,7 @@ namespace KNmPsateBD
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -135,7 +135,7 @@ namespace KNmPsateBD
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -160,7 +160,7 @@ namespace KNmPsateBD
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -244,7 +244,7 @@ namespace KNmPsateBD
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -272,7 +272,7 @@ namespace KNmPsateBD
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -348,11 +348,11 @@ namespace KNmPsateBD
             }
             catch (System.ServiceModel.CommunicationException commE)
             {
-                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + ExpiredSessionMessage);
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -376,11 +376,11 @@ namespace KNmPsateBD
             }
             catch (System.ServiceModel.CommunicationException commE)
             {
-                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -400,11 +400,11 @@ namespace KNmPsateBD
             }
             catch (System.ServiceModel.CommunicationException commE)
             {
-                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -432,11 +432,11 @@ namespace KNmPsateBD
             }
             catch (System.ServiceModel.CommunicationException commE)
             {
-                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -459,11 +459,11 @@ namespace KNmPsateBD
             }
             catch (System.ServiceModel.CommunicationException commE)
             {
-                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -486,11 +486,11 @@ namespace KNmPsateBD
             }
             catch (System.ServiceModel.CommunicationException commE)
             {
-                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commE.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
@@ -532,7 +532,7 @@ namespace KNmPsateBD
             }
             catch (System.TimeoutException time_out)
             {
-                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(time_out.GetType().FullName + "  " + ExpiredSessionMessage);
             }
             catch (Exception error)
             {
