@@ -83,7 +83,7 @@ namespace KNmPsateBD.Tests
             return timedOut;
         }
 
-        // Jobs
+        // Each member the desktop client calls
 
         [Fact]
         public void ServiceWrapperOpensSessionChannelToHostAndName()
@@ -227,7 +227,7 @@ namespace KNmPsateBD.Tests
             Assert.Contains(typeof(ObjectDisposedException).FullName, closed.Message);
         }
 
-        // Rules the jobs rest on
+        // Conversions, faults, reconnects and release
 
         [Fact]
         public void CallBeforeSetAppserverIsCOMException()
